@@ -230,7 +230,7 @@ namespace Google.Play.Games.HardwareAssessor
             {
                 Manufacturer = computerSystem.Manufacturer ?? "",
                 Model = computerSystem.Model ?? "",
-                AutomaticManagedPageFile = computerSystem.AutomaticManagedPageFile == TriState.True
+                AutomaticManagedPageFile = computerSystem.AutomaticManagedPageFile == TriState.Yes
             };
 
             // The version collection is added only when present, leaving the repeated field empty

@@ -9,6 +9,7 @@ namespace Google.Play.Games.HardwareAssessor
     /// </summary>
     public enum Tier : int
     {
+        Unknown = -1,
         /// <summary>
         /// The graphics tier for the machine or GPU is unsupported.
         /// </summary>

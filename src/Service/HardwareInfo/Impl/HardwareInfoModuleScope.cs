@@ -15,7 +15,8 @@ using Google.Play.Games.Metrics;
 using Google.Play.Games.Service.BattlestarEnvironment.API;
 using Google.Play.Games.Service.HardwareInfo.API;
 using Google.Play.Games.Service.Recorder.API;
-using Google.Hpe.HardwareInfo.HardwareInfoSourceNative.CpuInfoRetrieverCpp;
+using static Google.Hpe.HardwareInfo.HardwareInfoSourceNative.CpuInfoRetrieverCpp;
+using OperatingSystem = Google.Hpe.HardwareInfo.OperatingSystem;
 
 namespace Google.Play.Games.Service.HardwareInfo.Impl
 {

@@ -1,0 +1,12 @@
+namespace Google.Hpe.HardwareInfo
+{
+    public class OperatingSystem
+    {
+        public int MajorVersion { get; set; }
+
+        /// <summary>
+        /// The release, such as 2004 for Windows 10 version 2004.
+        /// </summary>
+        public int Build { get; set; }
+    }
+}

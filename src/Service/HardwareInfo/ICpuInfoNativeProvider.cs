@@ -1,0 +1,9 @@
+using Google.Hpe.HardwareInfo.HardwareInfoSourceNative;
+
+namespace Google.Play.Games.Service.HardwareInfo
+{
+    public interface ICpuInfoNativeProvider
+    {
+        CpuInfoRetrieverCpp.CpuInfo GetCpuInfo();
+    }
+}

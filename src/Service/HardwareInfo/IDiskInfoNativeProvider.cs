@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Google.Hpe.HardwareInfo;
+
+namespace Google.Play.Games.Service.HardwareInfo
+{
+    public interface IDiskInfoNativeProvider
+    {
+        IReadOnlyCollection<DiskEntry> GetDiskInfo();
+    }
+}

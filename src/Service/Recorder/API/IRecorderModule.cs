@@ -1,0 +1,7 @@
+namespace Google.Play.Games.Service.Recorder.API
+{
+    public interface IRecorderModule
+    {
+        IRecorderLogger GlobalRecorderLogger { get; }
+    }
+}
