@@ -12,10 +12,12 @@ namespace Google.Hpe.HardwareInfo
         public static IEnumerable<CpuEntry> GetCpuEntriesFromWmi()
         {
             // Win32_Processor gives no family and model in the CPUID sense, so they stay unset.
-            var cpus = MachineDescription.Read<CpuInfoRetrieverCpp.CpuInfo?>("cpu") is { } cpu
-                ? new[] { cpu }
-                : new CpuInfoRetrieverCpp.CpuInfo[0];
-            return cpus.Select(cpu => new CpuEntry
+            if (MachineDescription.Read<CpuInfoRetrieverCpp.CpuInfo?>("cpu") is not { } cpu)
+            {
+                yield break;
+            }
+
+            yield return new CpuEntry
             {
                 CpuManufacturerString = cpu.ManufacturerId,
                 CpuManufacturer = CpuEntryUtil.ParseCpuManufacturer(cpu.ManufacturerId),
@@ -28,7 +30,7 @@ namespace Google.Hpe.HardwareInfo
                 HasSecondLevelAddressTranslation =
                     cpu.HasSecondLevelAddressTranslation ? TriState.Yes : TriState.No,
                 ProcessorId = cpu.Id
-            });
+            };
         }
 
         public static IEnumerable<MemoryEntry> GetMemoryEntriesFromWmi() =>
