@@ -23,8 +23,8 @@ namespace HardwareAssessor.Tests
             NotEnoughPhysicalCores)]
         [InlineData(@"{""cpu"": {""physicalCoreCount"": 2, ""logicalCoreCount"": 4}}", Tier.Unsupported,
             PhysicalCoreCountNotPerformant)]
-        [InlineData(@"{""cpu"": {""physicalCoreCount"": 4, ""logicalCoreCount"": 4}}", Tier.Silver)]
-        [InlineData(@"{""cpu"": {""physicalCoreCount"": 4, ""logicalCoreCount"": 8}}", Tier.Gold)]
+        [InlineData(@"{""cpu"": {""physicalCoreCount"": 4, ""logicalCoreCount"": 8}}", Tier.Silver)]
+        [InlineData(@"{""cpu"": {""physicalCoreCount"": 6, ""logicalCoreCount"": 6}}", Tier.Gold)]
         [InlineData(@"{""memory"": [{""capacityBytes"": 3221225472}]}", Tier.Diamond, NotEnoughRam)]
         [InlineData(@"{""memory"": [{""capacityBytes"": 5368709120}]}", Tier.Diamond, RamAmountNotPerformant)]
         [InlineData(@"{""memory"": [{""capacityBytes"": 5368709120}], ""userAppDataFolderDriveLetter"": ""D:""}",
@@ -33,7 +33,7 @@ namespace HardwareAssessor.Tests
             Tier.Diamond, RamAmountNotPerformant, SlowestDriveTypeIsHdd)]
         [InlineData(@"{""installFolderDriveLetter"": ""E:""}", Tier.Diamond)]
         [InlineData(@"{""operatingSystem"": {""majorVersion"": 6}}", Tier.Diamond, OsVersionTooLow)]
-        [InlineData(@"{""operatingSystem"": {""build"": 1909}}", Tier.Diamond, OsVersionTooLow)]
+        [InlineData(@"{""operatingSystem"": {""build"": 18363}}", Tier.Diamond, OsVersionTooLow)]
         [InlineData(@"{""operatingSystem"": null}", Tier.Diamond)]
         [InlineData(@"{""cpu"": {""hasSecondLevelAddressTranslation"": false}, ""whpxPresent"": ""No""}",
             Tier.Diamond, CpuGenerationNotSupported)]

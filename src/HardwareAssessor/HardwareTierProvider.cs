@@ -85,7 +85,7 @@ public sealed class HardwareTierProvider : IHardwareTierProvider
         {
             return Tier.Diamond;
         }
-        else if (numLogicalProcessors >= 6)
+        else if (numCores >= 6)
         {
             return Tier.Gold;
         }
@@ -156,7 +156,7 @@ public sealed class HardwareTierProvider : IHardwareTierProvider
             }
         }
 
-        // Check os version.
+        // Check os version; build 19041 is Windows 10 version 2004.
         if (operatingSystem != null &&
                 operatingSystem.MajorVersion > 0 &&
                 operatingSystem.MajorVersion < 10)
@@ -165,7 +165,7 @@ public sealed class HardwareTierProvider : IHardwareTierProvider
         }
         else if (operatingSystem != null &&
                 operatingSystem.MajorVersion == 10 &&
-                operatingSystem.Build < 2004)
+                operatingSystem.Build < 19041)
         {
             yield return MinimumRequirementFailReason.OsVersionTooLow;
         }

@@ -5,7 +5,7 @@ namespace Google.Hpe.HardwareInfo
         public int MajorVersion { get; set; }
 
         /// <summary>
-        /// The release, such as 2004 for Windows 10 version 2004.
+        /// The build number, such as 19041 for Windows 10 version 2004.
         /// </summary>
         public int Build { get; set; }
     }
