@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Google.Hpe.HardwareInfo;
 using Google.Hpe.HardwareInfo.HardwareInfoSourceNative;
@@ -21,19 +22,36 @@ namespace HardwareAssessor.Tests
             Assert.Equal(16384, await module.GetRamSizeMbAsync());
             Assert.Equal(PageFileState.Custom, await module.GetPageFileStateAsync());
             Assert.Equal(TriState.No, (await module.GetComputerSystemAsync()).AutomaticManagedPageFile);
+            Assert.Single(await module.GetPageFileSettingEntriesAsync());
 
             MachineDescription.Current.Remove("memory");
+            MachineDescription.Current.Remove("pageFiles");
             Assert.True(await module.SetAutomaticManagedPageFileAsync(true));
 
             Assert.Equal(16384, await module.GetRamSizeMbAsync());
             Assert.Equal(PageFileState.SystemManaged, await module.GetPageFileStateAsync());
             Assert.Equal(TriState.Yes, (await module.GetComputerSystemAsync()).AutomaticManagedPageFile);
+            Assert.Empty(await module.GetPageFileSettingEntriesAsync());
             Assert.Equal(VulkanSupport.Supported, await module.GetVulkanSupportAsync());
             Assert.Equal(70245, (await module.GetBestRenderingGpuAsync()).Luid);
 
             MachineDescription.Current.Remove("computerSystem");
             Assert.False(await module.SetAutomaticManagedPageFileAsync(false));
             Assert.Equal(TriState.Yes, (await module.GetComputerSystemAsync()).AutomaticManagedPageFile);
+        }
+
+        [Fact]
+        public async Task ACancelledFirstCallerLeavesTheSharedQueriesToLaterCallers()
+        {
+            var module = new TestMachine().Module;
+            var cancelled = new CancellationToken(true);
+            _ = module.GetRamSizeMbAsync(cancelled);
+            _ = module.GetSystemSpecAsync(cancelled);
+            _ = module.GetVulkanSupportAsync(cancelled);
+
+            Assert.Equal(16384, await module.GetRamSizeMbAsync());
+            Assert.Equal(2, (await module.GetSystemSpecAsync()).CardSpecs.Count);
+            Assert.Equal(VulkanSupport.Supported, await module.GetVulkanSupportAsync());
         }
 
         [Fact]

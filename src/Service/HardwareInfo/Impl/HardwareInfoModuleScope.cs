@@ -28,6 +28,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
     {
         public const string PageFileStateKey = "pageFileState";
         public const string ComputerSystemKey = "computerSystem";
+        public const string PageFileSettingEntriesKey = "pageFileSettingEntries";
 
         private static readonly Logger _log = Logger.ForEnclosingType();
 
@@ -209,11 +210,12 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
                     var result = _pageFileWmiProvider.SetAutomaticManagedPageFile(enable);
                     if (result)
                     {
-                        // Both entries describe page file state, so they are evicted only after a
+                        // These entries describe page file state, so they are evicted only after a
                         // successful change; the next read then queries the system again instead
                         // of returning the value cached before the change.
                         _cache.Remove(PageFileStateKey);
                         _cache.Remove(ComputerSystemKey);
+                        _cache.Remove(PageFileSettingEntriesKey);
                     }
                     return result;
                 }
@@ -234,7 +236,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             const string key = "vulkanSupport";
             // Requested outside the retrieval function so the GPU task is started, or taken from
             // the cache, even when the Vulkan result is already cached.
-            var gpuAdaptersTask = GetGpuAdaptersAsync(token);
+            var gpuAdaptersTask = GetGpuAdaptersAsync(CancellationToken.None);
             
             async Task<VulkanSupport> RetrieveVulkanSupportAsync(CancellationToken ct)
             {
@@ -251,10 +253,10 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
             // All sub-queries are started before the spec itself is looked up, so they run in
             // parallel and each fills its own cache entry even when the spec is already cached.
-            var operatingSystemTask = GetOperatingSystemAsync(token);
-            var computerSystemTask = GetComputerSystemAsync(token);
-            var diskEntriesTask = GetDiskEntriesAsync(token);
-            var diskVolumeEntriesTask = GetDiskVolumeEntriesAsync(token);
+            var operatingSystemTask = GetOperatingSystemAsync(CancellationToken.None);
+            var computerSystemTask = GetComputerSystemAsync(CancellationToken.None);
+            var diskEntriesTask = GetDiskEntriesAsync(CancellationToken.None);
+            var diskVolumeEntriesTask = GetDiskVolumeEntriesAsync(CancellationToken.None);
             // A GPU failure is turned into an empty list here so the system spec is still built;
             // the other sub-queries are awaited directly and any fault in them fails the whole
             // spec.
@@ -262,19 +264,19 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             {
                 try
                 {
-                    return await GetGpuAdaptersAsync(token);
+                    return await GetGpuAdaptersAsync(CancellationToken.None);
                 }
                 catch (Exception ex)
                 {
                     _log.Error($"could not fetch gpu adapters: {ex:full}");
                     return Array.Empty<GpuAdapter>();
                 }
-            }, token);
-            var motherboardTask = GetMotherboardEntryAsync(token);
-            var biosEntryTask = GetBiosEntryAsync(token);
-            var biosTypeTask = GetBiosTypeAsync(token);
-            var ramSizeMbTask = GetRamSizeMbAsync(token);
-            var isWhpxPresentTask = GetIsWhpxPresentAsync(token);
+            }, CancellationToken.None);
+            var motherboardTask = GetMotherboardEntryAsync(CancellationToken.None);
+            var biosEntryTask = GetBiosEntryAsync(CancellationToken.None);
+            var biosTypeTask = GetBiosTypeAsync(CancellationToken.None);
+            var ramSizeMbTask = GetRamSizeMbAsync(CancellationToken.None);
+            var isWhpxPresentTask = GetIsWhpxPresentAsync(CancellationToken.None);
 
             async Task<SystemSpec> RetrieveSystemSpecAsync(CancellationToken ct)
             {
@@ -328,9 +330,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
             Task<VulkanGpuIdentifier> RetrieveBestRenderingGpuAsync(CancellationToken ct)
             {
-                // The outer token is passed rather than ct; both hold the first caller's token,
-                // since the retrieval wrapper forwards that token.
-                return _vulkanDevicePropertiesProvider.GetBestRenderingGpuAsync(token);
+                return _vulkanDevicePropertiesProvider.GetBestRenderingGpuAsync(ct);
             }
 
             return GetHardwareInfoTaskAsync(key, RetrieveBestRenderingGpuAsync,
@@ -436,7 +436,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
         public Task<IReadOnlyCollection<PageFileSettingEntry>> GetPageFileSettingEntriesAsync(CancellationToken token)
         {
-            const string key = "pageFileSettingEntries";
+            const string key = PageFileSettingEntriesKey;
 
             Task<IReadOnlyCollection<PageFileSettingEntry>> RetrievePageFileSettingEntriesAsync(
                 CancellationToken ct)
@@ -574,10 +574,12 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             DateTimeOffset expirationTime,
             CancellationToken token)
         {
+            // The shared retrieval runs without any one caller's token, so a caller that cancels
+            // stops only its own wait and leaves no cancelled task in the cache.
             return GetHardwareInfoTaskInternalAsync(
                 key,
-                new Lazy<Task<T>>(() => RetrieveHardwareInfoAsync(key, retrieveHardwareInfoAsync, token)),
-                expirationTime);
+                new Lazy<Task<T>>(() => RetrieveHardwareInfoAsync(key, retrieveHardwareInfoAsync, CancellationToken.None)),
+                expirationTime).WaitAsync(token);
         }
 
         private Task<T> GetHardwareInfoTaskInternalAsync<T>(
