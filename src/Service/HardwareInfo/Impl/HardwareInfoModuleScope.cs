@@ -97,8 +97,8 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
             Task<IReadOnlyCollection<MemoryEntry>> RetrieveMemoryEntriesAsync(CancellationToken ct)
             {
-                // Passing ct to Task.Run only prevents a start that has not happened yet; once the
-                // WMI query is running it is not interrupted.
+                // ct is None here, as the shared retrieval serves every caller, so the query is
+                // never skipped; once the WMI query is running it is not interrupted either.
                 return Task.Run(() => Retriever
                     .GetMemoryEntriesFromWmi()
                     .ToReadOnlyCollection(),
