@@ -3,15 +3,8 @@ using System.Threading.Tasks;
 using Google.Hpe.HardwareInfo;
 using Google.Play.Games.Service.HardwareInfo.API;
 using Metrics = Google.Play.Games.Metrics;
-using Google.Protobuf.Collections;
 using System.Linq;
 using static Google.Hpe.HardwareInfo.MetricsUtils;
-using static Google.Hpe.HardwareInfo.GpuAdapter;
-using static Google.Protobuf.Collections.RepeatedField<Google.Play.Games.Metrics.HwDetails.Types.Memory>;
-using static Google.Protobuf.Collections.RepeatedField<Google.Play.Games.Metrics.HwDetails.Types.Disk>;
-using static Google.Protobuf.Collections.RepeatedField<Google.Play.Games.Metrics.HwDetails.Types.Gpu>;
-using static Google.Protobuf.Collections.RepeatedField<Google.Play.Games.Metrics.HwDetails.Types.AudioDevice>;
-using static Google.Protobuf.Collections.RepeatedField<Google.Play.Games.Metrics.HwDetails.Types.CustomPageFile>;
 
 namespace Google.Play.Games.HardwareAssessor
 {

@@ -1,4 +1,3 @@
-using Google.Hpe;
 using Google.Hpe.Utils;
 using Google.Play.Games.Service.HardwareInfo.API;
 using System;

@@ -1,4 +1,3 @@
-using System;
 using Google.Hpe.HardwareInfo;
 using Google.Play.Games.Logging;
 using System.Collections.Generic;

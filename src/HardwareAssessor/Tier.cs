@@ -1,7 +1,3 @@
-using Google.Hpe.HardwareInfo;
-using Google.Play.Games.Service.HardwareInfo.API;
-using static Google.Hpe.HardwareInfo.GpuAdapter;
-
 namespace Google.Play.Games.HardwareAssessor
 {
     /// <summary>

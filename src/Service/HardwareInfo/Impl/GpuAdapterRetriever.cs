@@ -1,6 +1,5 @@
 using Google.Hpe.HardwareInfo;
 using Google.Hpe.Utils;
-using Google.Play.Games.Logging;
 using Google.Play.Games.Metrics;
 using Google.Play.Games.Service.Recorder.API;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime;
 using System.Runtime.Caching;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,11 +10,9 @@ using Google.Hpe.Metrics.SysEventCode;
 using Google.Hpe.Utils;
 using Google.Hpe.Utils.Timing;
 using Google.Play.Games.Logging;
-using Google.Play.Games.Metrics;
 using Google.Play.Games.Service.BattlestarEnvironment.API;
 using Google.Play.Games.Service.HardwareInfo.API;
 using Google.Play.Games.Service.Recorder.API;
-using static Google.Hpe.HardwareInfo.HardwareInfoSourceNative.CpuInfoRetrieverCpp;
 using OperatingSystem = Google.Hpe.HardwareInfo.OperatingSystem;
 
 namespace Google.Play.Games.Service.HardwareInfo.Impl
