@@ -69,9 +69,9 @@ namespace Google.Play.Games.HardwareAssessor
             hwDetails.Gpus.AddRange(GetGpus(
                 await gpuAdaptersTask.ConfigureAwait(false), assessment));
             hwDetails.AudioDevices.AddRange(GetAudioDevices(
-                await (audioDeviceEntriesTask).ConfigureAwait(false)));
+                await audioDeviceEntriesTask.ConfigureAwait(false)));
             hwDetails.CustomPageFiles.AddRange(GetPageFiles(
-                await (pageFileSettingEntriesTask).ConfigureAwait(false)));
+                await pageFileSettingEntriesTask.ConfigureAwait(false)));
 
             return hwDetails;
         }
@@ -186,7 +186,7 @@ namespace Google.Play.Games.HardwareAssessor
         private static IEnumerable<Metrics::HwDetails.Types.Gpu> GetGpus(
             IReadOnlyCollection<GpuAdapter> gpuAdapters,
             SystemCompatibilityAssessment assessment) =>
-            gpuAdapters.Select(adapter => (GpuAdapterToHwGpu(adapter, assessment)));
+            gpuAdapters.Select(adapter => GpuAdapterToHwGpu(adapter, assessment));
 
         private static IEnumerable<Metrics::HwDetails.Types.AudioDevice> GetAudioDevices(
             IReadOnlyCollection<AudioDeviceEntry> audioDeviceEntries) =>

@@ -134,14 +134,13 @@ public sealed class HardwareTierProvider : IHardwareTierProvider
             }
         }
 
-        int ramAmountMb = ramSizeMb;
-        if (ramAmountMb < 8192)
+        if (ramSizeMb < 8192)
         {
             // Below 4096 MB always fails; from 4096 to 6143 MB fails only when the app data or
             // install drive is an HDD; any other amount under 8192 MB is reported as not
             // performant.
-            if (ramAmountMb < 4096 ||
-                (ramAmountMb < 6144 &&
+            if (ramSizeMb < 4096 ||
+                (ramSizeMb < 6144 &&
                  (IsDriveHdd(
                       diskEntries,
                       userAppDataFolderDriveLetter) ||

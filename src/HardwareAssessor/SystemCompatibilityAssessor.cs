@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Google.Hpe.HardwareInfo;
-using Google.Hpe.Utils.Timing;
 using Google.Play.Games.Logging;
 
 namespace Google.Play.Games.HardwareAssessor
@@ -19,7 +18,7 @@ namespace Google.Play.Games.HardwareAssessor
 
         public const int MinPerformantPhysicalCores = 4;
 
-        private static readonly Logger _log = Logger.ForEnclosingType((IClock)null);
+        private static readonly Logger _log = Logger.ForEnclosingType(null);
 
         private static readonly List<string> _outOfDateBadAhcacheVersions = new List<string>
         {

@@ -17,7 +17,7 @@ namespace Google.Play.Games.HardwareAssessor
         public static Tier Min(this Tier x, Tier y)
         {
             // Unknown means no information, so the other tier wins; two Unknowns give Unknown.
-            if ((Tier.Unknown == x))
+            if (Tier.Unknown == x)
             {
                 return y;
             }

@@ -88,7 +88,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             if (!success)
             {
                 // Unexpected failure construction GpuAdapters, log and throw an exception.
-                _log.Error($"{"Failed to construct GPU adapters due to mismatch/failure. Driver probably got reinstalled."}");
+                _log.Error("Failed to construct GPU adapters due to mismatch/failure. Driver probably got reinstalled.");
                 LogGpuRetrievalFailureDetails(adapters, vulkanDeviceProperties);
                 throw new InvalidOperationException("Failed to construct GPU adapters due to mismatch/failure. Driver probably got reinstalled.");
             }

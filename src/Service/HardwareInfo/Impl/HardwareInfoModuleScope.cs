@@ -311,7 +311,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
                     biosType,
                     ramSizeMb,
                     isWhpxPresent);
-            };
+            }
 
             return GetHardwareInfoTaskAsync(
                 key,
