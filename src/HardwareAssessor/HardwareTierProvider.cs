@@ -122,9 +122,9 @@ public sealed class HardwareTierProvider : IHardwareTierProvider
     {
         uint numCores = cpuEntry.NumCores;
         // Fewer than 2 cores fails outright; 2 or 3 cores only reports poor performance.
-        if (numCores < 4)
+        if (numCores < SystemCompatibilityAssessor.MinPerformantPhysicalCores)
         {
-            if (numCores < 2)
+            if (numCores < SystemCompatibilityAssessor.MinPhysicalCores)
             {
                 yield return MinimumRequirementFailReason.NotEnoughPhysicalCores;
             }
