@@ -18,11 +18,11 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
     {
         private static readonly Logger _log = Logger.ForEnclosingType();
 
-        private readonly IDxgiAdapterInfoProvider _dxgiAdapterInfoProviderRef;
+        private readonly IDxgiAdapterInfoProvider _dxgiAdapterInfoProvider;
         private readonly IGpuDriverObserver _gpuDriverObserver;
         private readonly IGraphicsDriverBlockStrategy _graphicsDriverBlockStrategy;
-        private readonly IGraphicsDriverCurrentnessStrategy _graphicsDriverCurrentnessStrategyRef;
-        private readonly IVulkanDevicePropertiesProvider _vulkanDevicePropertiesProviderRef;
+        private readonly IGraphicsDriverCurrentnessStrategy _graphicsDriverCurrentnessStrategy;
+        private readonly IVulkanDevicePropertiesProvider _vulkanDevicePropertiesProvider;
         private readonly IVulkanDriverInfoProvider _vulkanDriverInfoProvider;
         private readonly IRecorderLogger _recorderLogger;
 
@@ -31,17 +31,17 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
         /// </summary>
         /// <remarks>The public constructor for Unity injector.</remarks>
         public GpuAdapterRetriever(
-            IDxgiAdapterInfoProvider dxgiAdapterInfoProviderRef,
-            IVulkanDevicePropertiesProvider vulkanDevicePropertiesProviderRef,
-            IGraphicsDriverCurrentnessStrategy graphicsDriverCurrentnessStrategyRef,
+            IDxgiAdapterInfoProvider dxgiAdapterInfoProvider,
+            IVulkanDevicePropertiesProvider vulkanDevicePropertiesProvider,
+            IGraphicsDriverCurrentnessStrategy graphicsDriverCurrentnessStrategy,
             IGraphicsDriverBlockStrategy graphicsDriverBlockStrategy,
             IVulkanDriverInfoProvider vulkanDriverInfoProvider,
             IGpuDriverObserver gpuDriverObserver,
             IRecorderModule recorderModule = null)
         {
-            _dxgiAdapterInfoProviderRef = Require.NotNull(dxgiAdapterInfoProviderRef);
-            _vulkanDevicePropertiesProviderRef = Require.NotNull(vulkanDevicePropertiesProviderRef);
-            _graphicsDriverCurrentnessStrategyRef = Require.NotNull(graphicsDriverCurrentnessStrategyRef);
+            _dxgiAdapterInfoProvider = Require.NotNull(dxgiAdapterInfoProvider);
+            _vulkanDevicePropertiesProvider = Require.NotNull(vulkanDevicePropertiesProvider);
+            _graphicsDriverCurrentnessStrategy = Require.NotNull(graphicsDriverCurrentnessStrategy);
             _graphicsDriverBlockStrategy = Require.NotNull(graphicsDriverBlockStrategy);
             _vulkanDriverInfoProvider = Require.NotNull(vulkanDriverInfoProvider);
             _gpuDriverObserver = Require.NotNull(gpuDriverObserver);
@@ -55,8 +55,8 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             _log.Debug($"Getting GPU adapters information.");
 
             // Fetch raw data
-            var adapters = await _dxgiAdapterInfoProviderRef.GetDxgiAdapterInfoAsync(false, cancellationToken);
-            var vulkanResults = await _vulkanDevicePropertiesProviderRef.GetVulkanDevicePropertiesAsync(cancellationToken);
+            var adapters = await _dxgiAdapterInfoProvider.GetDxgiAdapterInfoAsync(false, cancellationToken);
+            var vulkanResults = await _vulkanDevicePropertiesProvider.GetVulkanDevicePropertiesAsync(cancellationToken);
             var vulkanDeviceProperties = vulkanResults.ToArray();
 
             // Attempt to construct adapters
@@ -66,8 +66,8 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
             if (!success)
             {
                 _log.Info($"GPU retrieval mismatch/failure detected. Retrying...");
-                adapters = await _dxgiAdapterInfoProviderRef.GetDxgiAdapterInfoAsync(true, cancellationToken);
-                vulkanDeviceProperties = (await _vulkanDevicePropertiesProviderRef.GetVulkanDevicePropertiesAsync(cancellationToken)).ToArray();
+                adapters = await _dxgiAdapterInfoProvider.GetDxgiAdapterInfoAsync(true, cancellationToken);
+                vulkanDeviceProperties = (await _vulkanDevicePropertiesProvider.GetVulkanDevicePropertiesAsync(cancellationToken)).ToArray();
 
                 success = TryConstructGpuAdapters(adapters, vulkanDeviceProperties, true, out gpuAdapters);
                 if (success)
@@ -218,7 +218,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
                     GuestAngleSupported = deviceProps.GuestAngleSupported,
                     VulkanBlocklisted = _graphicsDriverBlockStrategy.IsDeviceDriverBlocklisted(deviceProps, dxgiAdapter),
                     GuestCompressionSupportedForNexus = deviceProps.GuestCompressionSupportedForNexus,
-                    DriverCurrentness = _graphicsDriverCurrentnessStrategyRef.GetDriverCurrentnessStatus(dxgiAdapter),
+                    DriverCurrentness = _graphicsDriverCurrentnessStrategy.GetDriverCurrentnessStatus(dxgiAdapter),
                     OutputCount = dxgiAdapter.OutputCount,
                     NexusCabFile = cabFilePath,
                     FallbackType = driverInfo == null
@@ -256,7 +256,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
                     GuestAngleSupported = false,
                     VulkanBlocklisted = false,
                     GuestCompressionSupportedForNexus = false,
-                    DriverCurrentness = _graphicsDriverCurrentnessStrategyRef.GetDriverCurrentnessStatus(dxgiAdapter),
+                    DriverCurrentness = _graphicsDriverCurrentnessStrategy.GetDriverCurrentnessStatus(dxgiAdapter),
                     OutputCount = dxgiAdapter.OutputCount,
                     FallbackType = GpuAdapter.GpuFallbackType.NotApplicable,
                 });
@@ -267,7 +267,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
         bool IGpuAdapterRetriever.GetDxgiFlipModelSupported(long luid)
         {
-            return _dxgiAdapterInfoProviderRef.GetDxgiFlipModelSupported(luid);
+            return _dxgiAdapterInfoProvider.GetDxgiFlipModelSupported(luid);
         }
 
         private void LogGpuRetrievalFailureDetails(IEnumerable<DxgiAdapterInfo> dxgiAdapters, IEnumerable<VulkanDeviceProperties> vulkanDevices)

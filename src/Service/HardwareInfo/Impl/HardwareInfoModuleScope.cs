@@ -288,7 +288,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
 
                 var diskEntries = await diskEntriesTask.ConfigureAwait(false);
                 var diskVolumeEntries = await diskVolumeEntriesTask.ConfigureAwait(false);
-                var gpusAdapters = await gpuAdaptersTask.ConfigureAwait(false);
+                var gpuAdapters = await gpuAdaptersTask.ConfigureAwait(false);
 
                 var motherboard = await motherboardTask.ConfigureAwait(false);
                 var bios = await biosEntryTask.ConfigureAwait(false);
@@ -305,7 +305,7 @@ namespace Google.Play.Games.Service.HardwareInfo.Impl
                     installFolderDriveLetter,
                     diskEntries,
                     diskVolumeEntries,
-                    gpusAdapters,
+                    gpuAdapters,
                     motherboard,
                     bios,
                     biosType,
