@@ -153,9 +153,7 @@ namespace Google.Play.Games.HardwareAssessor
     /// </summary>
     private static Tier GpuTierFallbackHeuristicLookup(DisplayCardSpec spec)
     {
-      bool isSpecIntegratedGpu = spec.SupportsVulkan && spec.IsIntegrated;
-
-      return isSpecIntegratedGpu ? Tier.Silver : Tier.Unknown;
+      return spec.SupportsVulkan && spec.IsIntegrated ? Tier.Silver : Tier.Unknown;
     }
 
     /// <summary>
